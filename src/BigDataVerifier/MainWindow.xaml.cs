@@ -155,8 +155,8 @@ namespace BigDataVerifier
             bool prematureTermination = false;
             try
             {
-                // These status strings must match the DataTrigger values in MainWindow.xaml, or
-                // the header shows the raw text.
+                // The setter ignores case; the header's DataTriggers in MainWindow.xaml match the
+                // getter's upper-case words.
                 TypedViewModel.Status = "pending";
                 // Rebuilt on every run so entry indexes 0 to 5 always line up with the steps
                 // below.
