@@ -39,6 +39,8 @@ namespace BigDataVerifier
                 });
             };
             ot.Start();
+            // The timer would otherwise keep ticking on the closed dialog and keep it alive.
+            Closed += (_, _) => ot.Stop();
         }
 
         private bool _allowWindowClose = false;
