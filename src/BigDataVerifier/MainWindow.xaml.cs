@@ -58,8 +58,8 @@ namespace BigDataVerifier
             };
             dt.Start();
 
-            WelcomeTextBlock.Text = OkMessages[0].Item1;
-            WelcomeTextBlock.FontFamily = new FontFamily(OkMessages[0].Item2);
+            WelcomeTextBlock.Text = WelcomeMessages[0].Item1;
+            WelcomeTextBlock.FontFamily = new FontFamily(WelcomeMessages[0].Item2);
 
             // Fade-out (0.3 s) plus the 750 ms wait plus fade-in (0.3 s) fits inside the 4 s
             // interval, so ticks never overlap.
@@ -67,7 +67,7 @@ namespace BigDataVerifier
             ot.Tick += async (_, e) =>
             {
                 // Advanced before the fade starts. With 21 entries, index 20 wraps to 0.
-                _welcomeMessageIndex = (_welcomeMessageIndex + 1) % OkMessages.Length;
+                _welcomeMessageIndex = (_welcomeMessageIndex + 1) % WelcomeMessages.Length;
 
                 Dispatcher.Invoke(() => ((Storyboard)Resources["WelcomeTextFadeOutStoryboard"]).Begin());
                 // Waits until the 0.3 s fade-out has finished before swapping the text.
@@ -78,8 +78,8 @@ namespace BigDataVerifier
                     // Hidden while the text and font change, so the new greeting is not drawn at
                     // the faded-out position before the fade-in starts.
                     WelcomeTextBlock.Visibility = Visibility.Hidden;
-                    WelcomeTextBlock.Text = OkMessages[_welcomeMessageIndex].Item1;
-                    WelcomeTextBlock.FontFamily = new FontFamily(OkMessages[_welcomeMessageIndex].Item2);
+                    WelcomeTextBlock.Text = WelcomeMessages[_welcomeMessageIndex].Item1;
+                    WelcomeTextBlock.FontFamily = new FontFamily(WelcomeMessages[_welcomeMessageIndex].Item2);
                     WelcomeTextBlock.Visibility = Visibility.Visible;
                     ((Storyboard)Resources["WelcomeTextFadeInStoryboard"]).Begin();
                 });
@@ -92,7 +92,7 @@ namespace BigDataVerifier
         private string _yarnEndpoint = string.Empty;
         private int _welcomeMessageIndex = 0;
 
-        private readonly (string, string)[] OkMessages = [
+        private readonly (string, string)[] WelcomeMessages = [
             // EA
             ("Hello!", "Segoe UI"),
             ("你好！", "Microsoft YaHei UI"),
