@@ -71,7 +71,7 @@ namespace BigDataVerifier
 
                 Dispatcher.Invoke(() => ((Storyboard)Resources["WelcomeTextFadeOutStoryboard"]).Begin());
                 // Waits until the 0.3 s fade-out has finished before swapping the text.
-                await System.Threading.Tasks.Task.Delay(750);
+                await Task.Delay(750);
 
                 Dispatcher.Invoke(() =>
                 {
@@ -172,7 +172,7 @@ namespace BigDataVerifier
                 {
                     int entryIndex = 0;
                     TypedViewModel.CheckEntries[entryIndex].EntryStatusText = "等待...";
-                    await System.Threading.Tasks.Task.Delay(200);
+                    await Task.Delay(200);
                     TypedViewModel.CheckEntries[entryIndex].EntryStatusText = "完成";
                     TypedViewModel.CheckEntries[entryIndex].Status = MainWindowViewModel.Statuses.Pass;
                 }
@@ -245,9 +245,8 @@ namespace BigDataVerifier
                         using (var response = await SharedHttpClient.GetAsync($"http://{_hdfsEndpoint}/jmx?qry=Hadoop:service=NameNode,name=NameNodeInfo"))
                         {
                             response.EnsureSuccessStatusCode();
-                            Encoding encoding = Encoding.UTF8;
                             var bytes = await response.Content.ReadAsByteArrayAsync();
-                            string content = encoding.GetString(bytes);
+                            string content = Encoding.UTF8.GetString(bytes);
                             // The JMX servlet wraps results in a "beans" array, and only the first
                             // bean is read. An empty array makes First() throw, and that error is
                             // shown on this entry. A missing "beans" leaves every field null.
@@ -327,9 +326,8 @@ namespace BigDataVerifier
                         using (var response = await SharedHttpClient.GetAsync($"http://{_yarnEndpoint}/jmx?qry=Hadoop:service=ResourceManager,name=RMNMInfo"))
                         {
                             response.EnsureSuccessStatusCode();
-                            Encoding encoding = Encoding.UTF8;
                             var bytes = await response.Content.ReadAsByteArrayAsync();
-                            string content = encoding.GetString(bytes);
+                            string content = Encoding.UTF8.GetString(bytes);
                             var beans = JObject.Parse(content)["beans"]?.Children().First();
                             // LiveNodeManagers is a JSON string holding an array, one element per
                             // node manager. A missing field counts as 0.
